@@ -178,7 +178,7 @@ namespace WelvaRa
         private static readonly Regex _regexEspacosDuplicados = new Regex(
             @"\s{2,}", RegexOptions.Compiled);
 
-        public static string LimparTextoXml(string valor, int tamanhoMaximo = 0, bool removerQuebrasDeLinha = true)
+        public static string LimparTextoXml(this string valor, int tamanhoMaximo = 0, bool removerQuebrasDeLinha = true)
         {
             if (string.IsNullOrWhiteSpace(valor))
                 return string.Empty;

@@ -1,7 +1,6 @@
 using System;
 using System.Globalization;
 using System.Linq;
-using BLL;
 using DFe.Utils;
 using GENOMA.Modelos;
 using NFe.Classes;

@@ -19,7 +19,6 @@ using MDFe.Servicos.EventosMDFe;
 using MDFe.Servicos.RecepcaoMDFe;
 using MDFe.Servicos.StatusServicoMDFe;
 using MDFe.Utils.Configuracoes;
-using MDFe.Utils.Flags;
 using System;
 using System.Collections.Generic;
 using System.Linq;
@@ -301,15 +300,15 @@ namespace WelvaRa
                 if (MF.Reboque.xNaoProprio)
                 {
                     proprietarioReboque = new MDFeProp();
-                    if (MF.Veiculo.CPFCNPJ.Length > 14)
-                        proprietarioReboque.CNPJ = Auxiliar.Converter.toNumeros(MF.Veiculo.CPFCNPJ);
+                    if (MF.Reboque.CPFCNPJ.Length > 14)
+                        proprietarioReboque.CNPJ = Auxiliar.Converter.toNumeros(MF.Reboque.CPFCNPJ);
                     else
-                        proprietarioReboque.CPF = Auxiliar.Converter.toNumeros(MF.Veiculo.CPFCNPJ);
-                    proprietarioReboque.XNome = MF.Veiculo.Nome;
-                    proprietarioReboque.RNTRC = MF.Veiculo.RNTRC.ToString("D8");
-                    proprietarioReboque.IE = Auxiliar.Converter.toNumeros(MF.Veiculo.IE);
-                    proprietarioReboque.UF = (DFe.Classes.Entidades.Estado)(int)MF.Veiculo.IEUF.codEstado;
-                    proprietarioReboque.MDFeTpProp = (MDFeTpProp)(int)MF.Veiculo.tpProp;
+                        proprietarioReboque.CPF = Auxiliar.Converter.toNumeros(MF.Reboque.CPFCNPJ);
+                    proprietarioReboque.XNome = MF.Reboque.Nome;
+                    proprietarioReboque.RNTRC = MF.Reboque.RNTRC.ToString("D8");
+                    proprietarioReboque.IE = Auxiliar.Converter.toNumeros(MF.Reboque.IE);
+                    proprietarioReboque.UF = (DFe.Classes.Entidades.Estado)(int)MF.Reboque.IEUF.codEstado;
+                    proprietarioReboque.MDFeTpProp = (MDFeTpProp)(int)MF.Reboque.tpProp;
                 }
 
                 listReboques = new List<MDFeVeicReboque>

@@ -1,18 +1,11 @@
 using System;
 using System.Linq;
 using System.IO;
-using BriviliaBLL.Classes.Resultados;
 using DFe.Utils;
 using NFe.Utils;
-using static DFe.Classes.Flags.Flags;
 using Auxiliar;
 using GENOMA;
 using GENOMA.Modelos;
-using BLL;
-using BriviliaBLL;
-using static BriviliaBLL.Utils;
-using Modelos;
-using Modelos.Comunicacao;
 
 namespace WelvaRa
 {

@@ -4,7 +4,7 @@ using System.IO;
 using System.Linq;
 using DFe.Classes.Flags;
 using DFe.Utils;
-using EnumsDFe;
+using static WelvaRa.EnumsDFe;
 using GENOMA.BLL;
 using GENOMA.Modelos;
 using GENOMA.Modelos.Enums;

@@ -8,9 +8,8 @@ using System.Linq;
 using NFe.Utils;
 using NFe.Utils.InformacoesSuplementares;
 
-using BLL;
 using GENOMA.Modelos;
-using GENOMA.ModelosBLL;
+using Util = GENOMA.Modelos.Util;
 using GENOMA.Modelos.Util;
 
 using NFe.Classes;
@@ -23,13 +22,6 @@ using NFeDetalheClasses = NFe.Classes.Informacoes.Detalhe;
 
 using NFe.Servicos;
 using NFe.Servicos.Retorno;
-using NFe.Servicos.WebServices;
-using PadroesNFe = NFe.Servicos.PadroesNFe;
-using MetodosWS = NFe.Servicos.Metodos;
-using TpEmisNFe = NFe.Utils.NFe.TpEmis;
-using TpcnEventoNFe = NFe.Classes.Servicos.Evento.Tipo.TipoEvento;
-using EventoCancelar = NFe.Classes.Servicos.Evento.Cancelado;
-using ServicosTipos = NFe.Servicos.Tipos;
 using Auxiliar;
 
 namespace WelvaRa

@@ -49,7 +49,7 @@ namespace WelvaRa
 
         private ConfiguracaoServico CarregarConfiguracoes(GENOMA.Modelos.DataDFeLog dataLog = null)
         {
-            dataLog ??= NF.DataLog;if (NF == null)NF = new GENOMA.Modelos.DocumentosFiscais { TipoEmissao = 1, Modelo = dataLog.Modelo};
+            dataLog ??= NF?.DataLog;if (NF == null)NF = new GENOMA.Modelos.DocumentosFiscais { TipoEmissao = 1, Modelo = dataLog?.Modelo};
             var certificado = EmitentePadrao.Certificado;
             DFeEventHub.RaiseLogDFe(this, dataLog, "Lendo informações do Certificado Digital.");
             var arrayPfx = certificado.ObterCertificado();
@@ -120,7 +120,7 @@ namespace WelvaRa
                 : TipoCertificado.A1ByteArray,
                 Senha = arrayPfx == null
                                 ? string.Empty
-                                : "<CERTIFICATE_PASSWORD>",
+                                : EmitentePadrao.SenhaCertificado,
                 ArrayBytesArquivo = arrayPfx,
                 ManterDadosEmCache = false,
                 Serial = (arrayPfx == null
@@ -137,6 +137,7 @@ namespace WelvaRa
         #region CONSTRUTOR
 
         private GENOMA.Modelos.DocumentosFiscais NF { get; set; }
+        private GENOMA.Modelos.DocumentosFiscais FiscalDocument { get => NF; set => NF = value; }
         private bool ConsumidorFinal => string.IsNullOrEmpty(NF.IE.toNumeros()) || NF.IndIEDest == 9;
 
         private string DigestValueRetorno { get; set; }
