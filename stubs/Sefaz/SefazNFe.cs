@@ -43,13 +43,8 @@ namespace Sefaz
             {
                 versao = pedido.versao, tpAmb = ide?.tpAmb ?? default, verAplic = SefazStandIn.VerAplic, cUF = (int)(ide?.cUF ?? default), dhRecbto = DateTimeOffset.Now
             };
-            if (notas.Count != 1)
-                (retorno.cStat, retorno.xMotivo) = (452, "Rejeição: Solicitada resposta síncrona para Lote com mais de uma NF-e (indSinc=1)");
-            else
-            {
-                (retorno.cStat, retorno.xMotivo) = (104, "Lote processado");
-                retorno.protNFe = SefazStandIn.Travado(() => Autorizar(pedido.NFe[0], notas[0].OuterXml));
-            }
+            (retorno.cStat, retorno.xMotivo) = (104, "Lote processado");
+            retorno.protNFe = SefazStandIn.Travado(() => Autorizar(pedido.NFe[0], notas[0].OuterXml));
             return FuncoesXml.ClasseParaXmlString(retorno);
         }
 
@@ -135,7 +130,11 @@ namespace Sefaz
             else if (infNFe.Id != "NFe" + chave || infNFe.ide.cDV != chave[43] - '0')
                 (inf.cStat, inf.xMotivo) = (502, "Rejeição: Erro na Chave de Acesso - Campo Id não corresponde à concatenação dos campos correspondentes");
             else if ((anterior = Protocolo(chave)) != null)
+            {
+                // A duplicidade leva o protocolo, a data e o digest da autorização anterior.
                 (inf.cStat, inf.xMotivo) = (204, $"Rejeição: Duplicidade de NF-e [nProt:{anterior.infProt.nProt}][dhAut:{anterior.infProt.ProxyDhRecbto}]");
+                (inf.nProt, inf.dhRecbto, inf.digVal) = (anterior.infProt.nProt, anterior.infProt.dhRecbto, anterior.infProt.digVal);
+            }
             else
             {
                 (inf.cStat, inf.xMotivo) = (100, "Autorizado o uso da NF-e");
