@@ -51,7 +51,7 @@ SELECT iddfiscal FROM doc;";
         EmitentePadrao.CodCidade = new CodigoCidade { CodigoIBGE = 3550308 };
         EmitentePadrao.Cidade = "SAO PAULO";
         EmitentePadrao.codEstado = 35;
-        EmitentePadrao.CEP = "01001-000";
+        EmitentePadrao.CEP = "01001000";
         EmitentePadrao.nfeConfig = new DFeConfig { tpAmb = 2 };
         EmitentePadrao.SenhaCertificado = "1234";
         EmitentePadrao.Certificado = new X509Certificate2(Path.Combine(Environment.GetEnvironmentVariable("WELVARA_CERTIFICADOS"), "emitente.pfx"),

@@ -23,7 +23,8 @@ namespace WelvaRa.Tests
     {
         public static readonly string Certificados = Environment.GetEnvironmentVariable("WELVARA_CERTIFICADOS")
             ?? Path.GetFullPath(Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "../../../../obj/certificados"));
-        public static readonly string Pasta = Path.Combine(Path.GetTempPath(), "welvara-testes-" + Guid.NewGuid().ToString("N"));
+        public static readonly string Pasta = AppDomain.CurrentDomain.GetData("pasta") as string
+            ?? Path.Combine(Path.GetTempPath(), "welvara-testes-" + Guid.NewGuid().ToString("N"));
         private static int numero = new Random().Next(1000, 900000);
 
         public static readonly List<string> Logs = new();
@@ -52,7 +53,7 @@ namespace WelvaRa.Tests
             EmitentePadrao.CodCidade = new CodigoCidade { CodigoIBGE = 3550308 };
             EmitentePadrao.Cidade = "SAO PAULO";
             EmitentePadrao.codEstado = 35;
-            EmitentePadrao.CEP = "01001-000";
+            EmitentePadrao.CEP = "01001000";
             EmitentePadrao.Fone = "(11) 3333-4444";
             EmitentePadrao.Email = "fiscal@exemplo.com.br";
             EmitentePadrao.nfeConfig = new DFeConfig { tpAmb = 2 };
@@ -64,8 +65,8 @@ namespace WelvaRa.Tests
             DFeEventHub.OnRetDFe += (s, r) => Retornos.Add(r);
             Utils.CaminhoPadrao(false);
             var schemas = Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "Schemas");
-            File.Copy(Path.Combine(schemas, "nfe_v4.00.xsd"), Path.Combine(Config.PastaXML, "SchemasNFe", "nfe_v4.00.xsd"));
-            File.Copy(Path.Combine(schemas, "mdfe_v3.00.xsd"), Path.Combine(Config.PastaXML, "SchemasMDFe", "mdfe_v3.00.xsd"));
+            File.Copy(Path.Combine(schemas, "nfe_v4.00.xsd"), Path.Combine(Config.PastaXML, "SchemasNFe", "nfe_v4.00.xsd"), true);
+            File.Copy(Path.Combine(schemas, "mdfe_v3.00.xsd"), Path.Combine(Config.PastaXML, "SchemasMDFe", "mdfe_v3.00.xsd"), true);
         }
 
         public static void Preparar()
@@ -150,7 +151,8 @@ namespace WelvaRa.Tests
                 Inserir("detalhespagto", "iddetalhepagto", new Dictionary<string, object>
                 {
                     ["idDFiscal"] = id, ["tPag"] = tPag, ["vPag"] = valor, ["Troco"] = 0m, ["Vencimento"] = emissao.Date.AddDays(30),
-                    ["qtdParcelas"] = 1, ["idCartao"] = 1, ["idGFinanceiro"] = 1, ["idCCP"] = 1
+                    ["qtdParcelas"] = 1, ["idCartao"] = 1, ["idGFinanceiro"] = 1, ["idCCP"] = 1,
+                    ["CNPJ_Opc"] = "11.222.333/0001-81", ["tBand_Opc"] = 1, ["cAut_Opc"] = "123456", ["ckNumero"] = "000123"
                 });
             return new GENOMA.BLL.BLLDocumentosFiscais().Exibir(id, true);
         }
