@@ -5,7 +5,8 @@
 set -euo pipefail
 cd "$(dirname "$0")"
 
-export WELVARA_CONEXAO="${WELVARA_CONEXAO:-Driver={PostgreSQL Unicode};Server=localhost;Port=5432;Database=welvara;Uid=welvara;Pwd=welvara;}"
+conexao='Driver={PostgreSQL Unicode};Server=localhost;Port=5432;Database=welvara;Uid=welvara;Pwd=welvara;'
+export WELVARA_CONEXAO="${WELVARA_CONEXAO:-$conexao}"
 export WELVARA_CERTIFICADOS="${WELVARA_CERTIFICADOS:-$PWD/obj/certificados}"
 
 instalar() {
