@@ -52,7 +52,7 @@ namespace WelvaRa
         public static string CortaTexto(string texto, int digitos)
         {
             if (texto.Length > digitos)
-                return (texto.Substring(0, digitos - 1)).Trim();
+                return (texto.Substring(0, digitos)).Trim();
             else
                 return texto.Trim();
         }

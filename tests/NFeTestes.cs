@@ -298,7 +298,7 @@ namespace WelvaRa.Tests
             {
                 var t = Banco.Listar("SELECT valor, cheque IS TRUE, cartao IS TRUE, COALESCE(tarifacartao, 0) FROM titulos WHERE iddfiscal = ?",
                     r => (Convert.ToDecimal(r[0]), r[1].ToString() is "1" or "True", r[2].ToString() is "1" or "True", Convert.ToDecimal(r[3])), doc.idDFiscal).Single();
-                var tarifa = tPag == 3 ? cartao.tarifa * 100m : tPag == 4 ? cartao.tarifa * 100m / 100 : 0m;
+                var tarifa = tPag >= 3 ? cartao.tarifa * 100m / 100 : 0m;
                 Assert.Equal((100m, tPag == 2, tPag >= 3, Math.Round(tarifa, 2)), t);
             }
         }

@@ -96,9 +96,7 @@ namespace WelvaRa.Tests
         public void AjudantesDeTextoSeguemAsRegrasDosCampos()
         {
             Assert.Equal("AB", Utils.CortaTexto("  AB  ", 6));
-            var cortado = Utils.CortaTexto("ABCDEFGH", 5);
-            Assert.InRange(cortado.Length, 1, 5);
-            Assert.StartsWith(cortado, "ABCDEFGH");
+            Assert.Equal("ABCDE", Utils.CortaTexto("ABCDEFGH", 5));
             Assert.Equal("Acao Unica e Pinguim, CAFE", Utils.RetiraAcentos("Ação Única é Pingüim, CAFÉ"));
             Assert.Equal("12.50", Utils.FormataValor("12,5", 2));
             Assert.Equal("1234.568", Utils.FormataValor("1234.5678", 3));

@@ -287,7 +287,7 @@ namespace WelvaRa
                                 RP = "R",
                                 Cartao = true,
                                 idCartao = x.Cartao.idCartao,
-                                TarifaCartao = Convert.ToDecimal((x.Cartao.Tarifa * x.vPag).ToString("N2")),
+                                TarifaCartao = Convert.ToDecimal((x.Cartao.Tarifa * x.vPag / 100).ToString("N2")),
                                 idCentro = FiscalDocument.IdCentroDeCusto,
                                 idPessoa = FiscalDocument.idPessoa,
                                 idDFiscal = FiscalDocument.idDFiscal,
