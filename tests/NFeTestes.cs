@@ -105,6 +105,10 @@ namespace WelvaRa.Tests
             Assert.True(ret.Codigo == 100, Log);
             Assert.EndsWith("EM CONTINGÊNCIA", ret.Motivo);
             Assert.Equal("AU", Coluna("status", doc.idDFiscal));
+            Assert.Null(Coluna("protautorizacao", doc.idDFiscal));
+            Assert.EndsWith("EM CONTINGÊNCIA", InfProt(doc.idDFiscal).Element(Nfe + "xMotivo").Value);
+            void RegistradosUmaVez() => Assert.Equal((1, 8m), (Contar("lancamentos", doc.idDFiscal), Ambiente.Estoque(doc.Itens[0].idItem)));
+            RegistradosUmaVez();
             var digest = string.Concat(Encoding.UTF8.GetBytes((string)Coluna("digestvalue", doc.idDFiscal)).Select(b => b.ToString("x2")));
             ConferirQRCode((string)Coluna("qrcode", doc.idDFiscal), $"{doc.ChaveNFe}|2|2|{doc.Emissao:dd}|100.00|{digest}|");
             Assert.Equal(217, new BriviliaNFeNFCe(Carregar(doc.idDFiscal)).Consultar().Codigo);
@@ -113,7 +117,13 @@ namespace WelvaRa.Tests
             Assert.Equal("Autorizado o uso da NF-e", Ambiente.Retornos.Last().Motivo);
             var consulta = new BriviliaNFeNFCe(Carregar(doc.idDFiscal)).Consultar();
             Assert.Equal((100, doc.ChaveNFe), (consulta.Codigo, consulta.Chave));
+            Assert.Equal((consulta.Protocolo, consulta.Data), (Coluna("protautorizacao", doc.idDFiscal), (DateTime?)Coluna("dataautorizacao", doc.idDFiscal)));
+            Assert.Equal(consulta.Protocolo, InfProt(doc.idDFiscal).Element(Nfe + "nProt").Value);
+            RegistradosUmaVez();
         }
+
+        private static XElement InfProt(int idDFiscal) =>
+            XDocument.Parse((string)Coluna("arquivoxml", idDFiscal)).Root.Element(Nfe + "protNFe").Element(Nfe + "infProt");
 
         private static void ConsultarNoOutroDominio()
         {
@@ -189,12 +199,18 @@ namespace WelvaRa.Tests
             Assert.Equal(100, ret.Codigo);
             Assert.True(ret.ApenasConsultaStatus);
             Assert.Equal(doc.ProtAutorizacao, ret.Protocolo);
+            XElement Nota() => XDocument.Parse((string)Coluna("arquivoxml", doc.idDFiscal)).Root.Element(Nfe + "NFe");
+            var assinada = Nota();
 
             Banco.Executar("UPDATE documentosfiscais SET status = 'NF', protautorizacao = NULL WHERE iddfiscal = ?", doc.idDFiscal);
             new BriviliaNFeNFCe(Carregar(doc.idDFiscal)).ConsultarStatusEnviada();
             Assert.Equal("AU", Ambiente.Retornos.Last().Status);
             Assert.Equal("AU", Coluna("status", doc.idDFiscal));
             Assert.Equal(doc.ProtAutorizacao, Coluna("protautorizacao", doc.idDFiscal));
+            XNamespace ds = "http://www.w3.org/2000/09/xmldsig#";
+            Assert.Equal((string)assinada.Element(Nfe + "infNFe").Attribute("Id"), (string)Nota().Element(Nfe + "infNFe").Attribute("Id"));
+            Assert.Equal(assinada.Descendants(ds + "SignatureValue").Single().Value, Nota().Descendants(ds + "SignatureValue").Single().Value);
+            Assert.Equal(doc.ProtAutorizacao, InfProt(doc.idDFiscal).Element(Nfe + "nProt").Value);
         }
 
         private static DFeInutilizacao Faixa(int inicial, int final) =>

@@ -127,6 +127,9 @@ namespace WelvaRa
                     {
                         DFeRetornoView.Codigo = retorno.Retorno.protNFe.infProt.cStat;
                         DFeRetornoView.Motivo = retorno.Retorno.protNFe.infProt.xMotivo;
+                        DFeRetornoView.InfProt = retorno.Retorno.protNFe.infProt;
+                        DFeRetornoView.Protocolo = DFeRetornoView.InfProt.nProt;
+                        DFeRetornoView.Data = DFeRetornoView.InfProt.dhRecbto.DateTime;
 
                         if (!new[] { 100, 101, 150, 151 }.Contains(DFeRetornoView.Codigo))
                         {
@@ -261,6 +264,7 @@ namespace WelvaRa
                     {
                         Codigo = retorno.Retorno.cStat,
                         Motivo = retorno.Retorno.xMotivo,
+                        NotaFiscal = FuncoesXml.ArquivoXmlParaClasse<NFe.Classes.NFe>(Path.Combine(DiretorioAssinados, FiscalDocument.ChaveNFe + ".xml")),
                     };
 
                     AnalisarQuandoEnviada(oDFeRetorno, retorno);
