@@ -32,16 +32,24 @@ banco() {
   PGPASSWORD=welvara psql -q -h localhost -U welvara -d welvara -v ON_ERROR_STOP=1 -f src/Schema/welvara.sql
 }
 
+# An RSA key whose d fills 256 bytes and dp, dq and qinv 128: Mono's PFX export pads a shorter part with a zero byte, and Mono's own reader then drops the key.
+chave() {
+  until openssl genrsa -out "$1" 2048 2>/dev/null && openssl rsa -in "$1" -traditional 2>/dev/null | openssl asn1parse |
+    awk -F: '/INTEGER/ { n++; l = length($NF) } n == 4 && l < 512 || n >= 7 && l < 256 { exit 1 }'; do :; done
+}
+
 # The emitter's A1 certificate for the tests and the example (a valid one and an expired one), in the legacy PFX that Mono reads.
 certificados() {
   local d="$WELVARA_CERTIFICADOS"
   [ -f "$d/vencido.pfx" ] && return
   mkdir -p "$d" && cd "$d"
-  openssl req -x509 -newkey rsa:2048 -nodes -keyout emitente.pem -out emitente.crt -days 365 -subj "/CN=EMPRESA EXEMPLO LTDA:11222333000181" 2>/dev/null
+  chave emitente.pem
+  openssl req -x509 -key emitente.pem -out emitente.crt -days 365 -subj "/CN=EMPRESA EXEMPLO LTDA:11222333000181" 2>/dev/null
   openssl pkcs12 -export -legacy -in emitente.crt -inkey emitente.pem -out emitente.pfx -passout pass:1234
   printf '[ca]\ndefault_ca=d\n[d]\ndatabase=index.txt\nnew_certs_dir=.\nserial=serial\ndefault_md=sha256\npolicy=p\n[p]\ncommonName=supplied\n' > ca.cnf
   : > index.txt; echo 01 > serial
-  openssl req -new -newkey rsa:2048 -nodes -keyout vencido.pem -out vencido.csr -subj "/CN=EMPRESA EXEMPLO LTDA:11222333000181" 2>/dev/null
+  chave vencido.pem
+  openssl req -new -key vencido.pem -out vencido.csr -subj "/CN=EMPRESA EXEMPLO LTDA:11222333000181" 2>/dev/null
   openssl ca -batch -selfsign -config ca.cnf -keyfile vencido.pem -in vencido.csr -startdate 20240101000000Z -enddate 20240201000000Z -out vencido.crt 2>/dev/null
   openssl pkcs12 -export -legacy -in vencido.crt -inkey vencido.pem -out vencido.pfx -passout pass:1234
   cd - >/dev/null
