@@ -1,4 +1,5 @@
 using System;
+using System.Globalization;
 using System.IO;
 using System.Linq;
 using System.Security.Cryptography;
@@ -61,7 +62,7 @@ namespace WelvaRa.Tests
         [Fact]
         public void EmitirNFeAutorizaEGravaNaBase()
         {
-            var doc = Ambiente.NovoDocumento();
+            var doc = Ambiente.NovoDocumento(documento: d => { d["TranspNome"] = "TRANSPORTADOR AUTONOMO"; d["TranspCPFCNPJ"] = "529.982.247-25"; });
             new BriviliaNFeNFCe(doc).EmitirNF();
 
             var ret = Ambiente.Retornos.Last();
@@ -70,7 +71,8 @@ namespace WelvaRa.Tests
             Assert.Matches("^[0-9]{15}$", ret.Protocolo);
             Assert.Equal(ret.Protocolo, Coluna("protautorizacao", doc.idDFiscal));
             Assert.Contains($"<nProt>{ret.Protocolo}</nProt>", (string)Coluna("arquivoxml", doc.idDFiscal));
-            Assert.True(File.Exists(Arquivo("Gerados", doc.ChaveNFe + ".xml")));
+            var transporta = XDocument.Load(Arquivo("Gerados", doc.ChaveNFe + ".xml")).Descendants(Nfe + "transporta").Single();
+            Assert.Equal(("52998224725", null), (transporta.Element(Nfe + "CPF")?.Value, transporta.Element(Nfe + "CNPJ")?.Value));
 
             var assinado = File.ReadAllText(Arquivo("Assinados", doc.ChaveNFe + ".xml"));
             Assert.Contains($"<DigestValue>{Coluna("digestvalue", doc.idDFiscal)}</DigestValue>", assinado);
@@ -243,8 +245,8 @@ namespace WelvaRa.Tests
         {
             var doc = Ambiente.NovoDocumento();
             var idItem = Convert.ToInt32(Banco.Escalar("SELECT iddfiscalitem FROM documentosfiscaisitens WHERE iddfiscal = ?", doc.idDFiscal));
-            Banco.Executar("INSERT INTO documentosfiscaisitensrt (iddfiscalitem, cst, cclasstrib, vbc, pibsuf, pibsmun, predaliqibs, vibsuf, vibsmun, vibs, pcbs, predaliqcbs, paliqefetcbs, vcbs) " +
-                "VALUES (?, 200, 200032, 100, 0.1, 0.05, 60, 0.04, 0.02, 0.06, 0.9, 60, 0.36, 0.36)", idItem);
+            Banco.Executar("INSERT INTO documentosfiscaisitensrt (iddfiscalitem, cst, cclasstrib, vbc, pibsuf, pibsmun, pdifibs, predaliqibs, vibsuf, vibsmun, vibs, pcbs, pdifcbs, predaliqcbs, paliqefetcbs, vcbs) " +
+                "VALUES (?, 200, 200032, 100, 0.1, 0.05, 50, 60, 0.04, 0.02, 0.06, 0.9, 50, 60, 0.36, 0.36)", idItem);
             doc = Emitida(doc);
 
             var proc = Arquivo(Path.Combine("procNFe", $"{doc.Emissao:yyyyMM}"), $"{doc.ChaveNFe}-procNFe.xml");
@@ -253,6 +255,8 @@ namespace WelvaRa.Tests
             Assert.Equal(new[] { 100m, 0.1m, 0.05m, 60m, 0.04m, 0.02m, 0.06m, 0.9m, 60m, 0.36m, 0.36m },
                 new[] { rt.vBC, rt.pIBSUF, rt.pIBSMun, rt.pRedAliqIBS, rt.vIBSUF, rt.vIBSMun, rt.vIBS, rt.pCBS, rt.pRedAliqCBS, rt.pAliqEfetCBS, rt.vCBS });
             Assert.Equal(0.1m * (1 - 60m / 100), rt.pAliqEfetIBS);
+            Assert.Equal((50m, 50m), (rt.pDifIBS, rt.pDifCBS));
+            Assert.Equal(new[] { 0.02m, 0.01m, 0.18m }, XDocument.Load(proc).Descendants(Nfe + "det").Descendants(Nfe + "vDif").Select(v => decimal.Parse(v.Value, CultureInfo.InvariantCulture)));
         }
     }
 
@@ -279,6 +283,17 @@ namespace WelvaRa.Tests
             var icms = XDocument.Load(NFeTestes.Arquivo("Gerados", doc.ChaveNFe + ".xml")).Descendants(Nfe + "ICMS").Single().Elements().Single();
             Assert.Equal(grupo, icms.Name.LocalName);
             Assert.Equal(cst, icms.Element(Nfe + campo).Value);
+        }
+
+        [Theory]
+        [InlineData("30")]
+        [InlineData("900")]
+        public void ICMSSTDoItemNoGrupoComBaseDoPrecoTabelado(string cst)
+        {
+            var doc = Ambiente.NovoDocumento(item: i => { i["idTabelaB"] = cst; i["MOD_BC_ICMS_ST"] = 0; i["BC_ICMS_ST"] = 100m; i["ALIQT_ICMS_ST"] = 18m; i["ICMS_ST"] = 18m; i["vICMSSubstituto"] = 5m; });
+            NFeTestes.Emitida(doc);
+            var icms = XDocument.Load(NFeTestes.Arquivo("Gerados", doc.ChaveNFe + ".xml")).Descendants(Nfe + "ICMS").Single().Elements().Single();
+            Assert.Equal(("0", 18m), (icms.Element(Nfe + "modBCST")?.Value, decimal.Parse(icms.Element(Nfe + "vICMSST").Value, CultureInfo.InvariantCulture)));
         }
 
         [Theory]

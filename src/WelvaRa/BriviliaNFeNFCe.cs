@@ -174,7 +174,7 @@ namespace WelvaRa
                                             pRedBCST = (itemProd.P_RED_BC_ICMS_ST > 0 ? (decimal?)itemProd.P_RED_BC_ICMS_ST : null),
                                             vBCST = itemProd.BC_ICMS_ST,
                                             pICMSST = itemProd.ALIQT_ICMS_ST,
-                                            vICMSST = itemProd.vICMSSubstituto,
+                                            vICMSST = itemProd.ICMS_ST,
                                             motDesICMS = itemProd.MOTIVO_DESON_ICMS <= 0 ? (MotivoDesoneracaoIcms?)null : (MotivoDesoneracaoIcms?)itemProd.MOTIVO_DESON_ICMS,
                                             vICMSDeson = itemProd.ICMSDeson > 0 ? (decimal?)itemProd.ICMSDeson : null,
 
@@ -381,7 +381,7 @@ namespace WelvaRa
                                             orig = (OrigemMercadoria)int.Parse(itemProd.idTabelaA),
                                             vBC = itemProd.BC_ICMS <= 0 ? (decimal?)null : (decimal?)itemProd.BC_ICMS,
                                             vICMS = itemProd.ICMS <= 0 ? (decimal?)null : (decimal?)itemProd.ICMS,
-                                            modBCST = itemProd.BC_ICMS_ST <= 0 || itemProd.MOD_BC_ICMS_ST <= 0 ? (DeterminacaoBaseIcmsSt?)null : (DeterminacaoBaseIcmsSt?)itemProd.MOD_BC_ICMS_ST,
+                                            modBCST = itemProd.BC_ICMS_ST <= 0 || itemProd.MOD_BC_ICMS_ST < 0 ? (DeterminacaoBaseIcmsSt?)null : (DeterminacaoBaseIcmsSt?)itemProd.MOD_BC_ICMS_ST,
                                             pMVAST = itemProd.P_MARG_VAL_ADIC_ICMS_ST <= 0 ? (decimal?)null : (decimal?)itemProd.P_MARG_VAL_ADIC_ICMS_ST,
                                             pRedBCST = itemProd.P_RED_BC_ICMS_ST <= 0 ? (decimal?)null : (decimal?)itemProd.P_RED_BC_ICMS_ST,
                                             vBCST = itemProd.BC_ICMS_ST <= 0 ? (decimal?)null : (decimal?)itemProd.BC_ICMS_ST,

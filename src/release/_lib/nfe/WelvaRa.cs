@@ -260,7 +260,8 @@ namespace WelvaRa
                         transporta = !FiscalDocument.TemTransportadora ? null : new NfeClasses.Informacoes.Transporte.transporta
                         {
                             xNome = !String.IsNullOrEmpty(FiscalDocument.TranspNome) ? Utils.CortaTexto(Utils.LimparTextoXml(FiscalDocument.TranspNome, 0), 60) : null,
-                            CNPJ = !String.IsNullOrEmpty(FiscalDocument.TranspCPFCNPJ_SemFormatacao) ? FiscalDocument.TranspCPFCNPJ_SemFormatacao : null,
+                            CNPJ = !String.IsNullOrEmpty(FiscalDocument.TranspCPFCNPJ_SemFormatacao) && FiscalDocument.TranspCPFCNPJ_SemFormatacao.Length != 11 ? FiscalDocument.TranspCPFCNPJ_SemFormatacao : null,
+                            CPF = FiscalDocument.TranspCPFCNPJ_SemFormatacao?.Length == 11 ? FiscalDocument.TranspCPFCNPJ_SemFormatacao : null,
                             IE = !String.IsNullOrEmpty(FiscalDocument.TranspIE_SemFormatacao) ? Converter.toNumeros(FiscalDocument.TranspIE_SemFormatacao) : null,
                             xEnder = !String.IsNullOrEmpty(FiscalDocument.TranspLogradouro) ? Utils.LimparTextoXml(FiscalDocument.TranspLogradouro, 0) : null,
                             xMun = !String.IsNullOrEmpty(FiscalDocument.TranspCidade) ? Utils.LimparTextoXml(FiscalDocument.TranspCidade, 0) : null,

@@ -270,7 +270,7 @@ namespace WelvaRa
                         gDif = r.pIBSUF > 0 && r.pDifIBS > 0 ? new gDif()
                         {
                             pDif = r.pDifIBS,
-                            vDif = dfi.TotalFinal * r.pDifIBS / 100,
+                            vDif = r.vIBSUF * r.pDifIBS / 100,
                         }
                         : null,
                     },
@@ -286,7 +286,7 @@ namespace WelvaRa
                         gDif = r.pIBSMun > 0 && r.pDifIBS > 0 ? new gDif()
                         {
                             pDif = r.pDifIBS,
-                            vDif = dfi.TotalFinal * r.pDifIBS / 100,
+                            vDif = r.vIBSMun * r.pDifIBS / 100,
                         }
                         : null,
                     },
@@ -303,7 +303,7 @@ namespace WelvaRa
                         gDif = r.pCBS > 0 && r.pDifCBS > 0 ? new gDif()
                         {
                             pDif = r.pDifCBS,
-                            vDif = dfi.TotalFinal * r.pDifCBS / 100,
+                            vDif = r.vCBS * r.pDifCBS / 100,
                         }
                         : null,
                     },

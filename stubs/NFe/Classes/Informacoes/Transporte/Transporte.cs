@@ -26,6 +26,7 @@ namespace NFe.Classes.Informacoes.Transporte
     public class transporta
     {
         public string CNPJ { get; set; }
+        public string CPF { get; set; }
         public string xNome { get; set; }
         public string IE { get; set; }
         public string xEnder { get; set; }
