@@ -75,7 +75,7 @@ namespace WelvaRa
             try
             {
                 for (int i = 0; i < decimais; i++) zeros += "0";
-                return String.Format("{0:0." + zeros + "}", Convert.ToDouble(valor.Replace(".", ","))).Replace(",", ".");
+                return String.Format("{0:0." + zeros + "}", Convert.ToDouble(valor.Replace(".", ","), System.Globalization.CultureInfo.GetCultureInfo("pt-BR"))).Replace(",", ".");
             }
             catch
             {
@@ -109,14 +109,12 @@ namespace WelvaRa
         {
             using (var ms = new FileStream(path, FileMode.Open, FileAccess.Read))
             {
-                using (var ms2 = new System.IO.MemoryStream())
-                {
-                    ms.CopyTo(ms2);
+                var ms2 = new System.IO.MemoryStream(); // aberto enquanto a imagem existir, como o GDI+ exige
+                ms.CopyTo(ms2);
 
-                    ms2.Position = 0;
+                ms2.Position = 0;
 
-                    return System.Drawing.Image.FromStream(ms2);
-                }
+                return System.Drawing.Image.FromStream(ms2);
             }
         }
 

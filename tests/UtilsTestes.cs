@@ -102,6 +102,8 @@ namespace WelvaRa.Tests
             Assert.Equal("1234.568", Utils.FormataValor("1234.5678", 3));
             Assert.Equal("0.00", Utils.FormataValor(null, 2));
             Assert.Equal("abc", Utils.FormataValor("abc", 2));
+            System.Threading.Thread.CurrentThread.CurrentCulture = new System.Globalization.CultureInfo("en-US");
+            Assert.Equal("12.50", Utils.FormataValor("12,5", 2));
             Assert.Equal(CSTIPI.ipi50, Utils.CstIPI("50"));
             Assert.Equal(CSTIPI.ipi99, Utils.CstIPI("99"));
             Assert.Equal("A B C", "  A\u0001\r\nB\t\tC  ".LimparTextoXml());

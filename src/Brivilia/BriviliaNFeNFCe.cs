@@ -376,7 +376,7 @@ namespace WelvaRa
                                 Documento = $"{FiscalDocument.ModeloExtenso}{FiscalDocument.Numero}.{indDCred}.{x.qtdParcelas}",
                                 Historico = $"{FiscalDocument.ModeloExtenso}{FiscalDocument.Numero}.{indDCred++}.{x.qtdParcelas} - {FiscalDocument.Nome}",
                                 NumControle = x.cAut_Opc,
-                                Valor = x.vPag,
+                                Valor = x.vPagFinal,
                                 idGFinanceiro = x.GFinanceiro.idGFinanceiro,
                                 idEmitente = EmitentePadrao.idEmitente,
                                 Obs = $"Lançamento gerado pelo emissor de {FiscalDocument.ModeloExtenso} referente a Nota número {FiscalDocument.Numero}, série {FiscalDocument.Serie}.\nChave de acesso: {FiscalDocument.ChaveNFe}\n{FiscalDocument.InfoContribuinte}",

@@ -601,7 +601,7 @@ namespace WelvaRa
                 {
                     dFeRetorno.Codigo = 105;
                     dFeRetorno.Status = "PR";
-                    dFeRetorno.Motivo = retornoEnvio.ProtMdFe.InfProt.XMotivo;
+                    dFeRetorno.Motivo = retornoEnvio.XMotivo;
 
                     MF.Status = "PR";
                     DFeEventHub.RaiseLogDFe(this, MF?.DataLog, "105 - Em processamento.", false);
