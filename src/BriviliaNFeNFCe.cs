@@ -38,10 +38,10 @@ namespace WelvaRa
 
         #region Locais de Armazenamento
 
-        private string DiretorioTemp => Path.Combine(DiretorioArquivos, "temp" + (NF?.ModeloExtenso ?? "NFe"));
+        private string DiretorioTemp => Path.Combine(DiretorioArquivos, "temp" + (FiscalDocument?.ModeloExtenso ?? "NFe"));
         private string DiretorioGerados => Path.Combine(DiretorioArquivos, "Gerados");
         private string DiretorioAssinados => Path.Combine(DiretorioArquivos, "Assinados");
-        private string DiretorioProc => Path.Combine(DiretorioArquivos, "proc" + (NF?.ModeloExtenso ?? "NFe"));
+        private string DiretorioProc => Path.Combine(DiretorioArquivos, "proc" + (FiscalDocument?.ModeloExtenso ?? "NFe"));
         private string DiretorioPdf => Path.Combine(DiretorioArquivos, "PDF");
         #endregion Locais de Armazenamento
 
@@ -49,7 +49,7 @@ namespace WelvaRa
 
         private ConfiguracaoServico CarregarConfiguracoes(GENOMA.Modelos.DataDFeLog dataLog = null)
         {
-            dataLog ??= NF?.DataLog;if (NF == null)NF = new GENOMA.Modelos.DocumentosFiscais { TipoEmissao = 1, Modelo = dataLog?.Modelo};
+            dataLog ??= FiscalDocument?.DataLog;if (FiscalDocument == null)FiscalDocument = new GENOMA.Modelos.DocumentosFiscais { TipoEmissao = 1, Modelo = dataLog?.Modelo};
             var certificado = EmitentePadrao.Certificado;
             DFeEventHub.RaiseLogDFe(this, dataLog, "Lendo informações do Certificado Digital.");
             var arrayPfx = certificado.ObterCertificado();
@@ -86,12 +86,12 @@ namespace WelvaRa
             ConfiguracaoServico.Instancia.RemoverAcentos = true;
             ConfiguracaoServico.Instancia.TimeOut = 20000;
             ConfiguracaoServico.Instancia.cUF = (Estado)(int)EmitentePadrao.codEstado;
-            if (NF?.EhNFCe == true)
+            if (FiscalDocument?.EhNFCe == true)
                 ConfiguracaoServico.Instancia.tpAmb = Config.nfceConfig.tpAmb == 1 ? TipoAmbiente.Producao : TipoAmbiente.Homologacao;
             else
                 ConfiguracaoServico.Instancia.tpAmb = EmitentePadrao.nfeConfig.tpAmb == 1 ? TipoAmbiente.Producao : TipoAmbiente.Homologacao;
-            ConfiguracaoServico.Instancia.tpEmis = (TipoEmissao)(NF?.TipoEmissao ?? 1);
-            ConfiguracaoServico.Instancia.ModeloDocumento = NF?.EhNFe == true ? ModeloDocumento.NFe : ModeloDocumento.NFCe;
+            ConfiguracaoServico.Instancia.tpEmis = (TipoEmissao)(FiscalDocument?.TipoEmissao ?? 1);
+            ConfiguracaoServico.Instancia.ModeloDocumento = FiscalDocument?.EhNFe == true ? ModeloDocumento.NFe : ModeloDocumento.NFCe;
             ConfiguracaoServico.Instancia.UnZip = true;
             ConfiguracaoServico.Instancia.VersaoNfeConsultaProtocolo = VersaoServico.Versao400;
             ConfiguracaoServico.Instancia.VersaoNfeStatusServico = VersaoServico.Versao400;
@@ -136,9 +136,8 @@ namespace WelvaRa
 
         #region CONSTRUTOR
 
-        private GENOMA.Modelos.DocumentosFiscais NF { get; set; }
-        private GENOMA.Modelos.DocumentosFiscais FiscalDocument { get => NF; set => NF = value; }
-        private bool ConsumidorFinal => string.IsNullOrEmpty(NF.IE.toNumeros()) || NF.IndIEDest == 9;
+        private GENOMA.Modelos.DocumentosFiscais FiscalDocument { get; set; }
+        private bool ConsumidorFinal => string.IsNullOrEmpty(FiscalDocument.IE.toNumeros()) || FiscalDocument.IndIEDest == 9;
 
         private string DigestValueRetorno { get; set; }
         private string DigestValueEnvio { get; set; }
@@ -149,21 +148,21 @@ namespace WelvaRa
             new GENOMA.BLL.BLLAtendimentos();
 
         public BriviliaNFeNFCe(GENOMA.Modelos.DocumentosFiscais nf = null)
-        {NF = nf;
+        {FiscalDocument = nf;
         }
 
         #endregion CONSTRUTOR
 
-        private List<NFref> ObterRefNF => NF.DFiscalRefNF.Select(CriarReferenciaNF).ToList();
+        private List<NFref> ObterRefNF => FiscalDocument.DFiscalRefNF.Select(CriarReferenciaNF).ToList();
 
         private List<autXML> ObterAutXML()
         {
             var autorizados = new List<autXML>();
-            if (NF.NFeCNPJAutorizados?.Any() is true)
+            if (FiscalDocument.NFeCNPJAutorizados?.Any() is true)
             {
-                foreach (var xml in NF.NFeCNPJAutorizados)
+                foreach (var xml in FiscalDocument.NFeCNPJAutorizados)
                 {
-                    DFeEventHub.RaiseLogDFe(this,NF.DataLog, $"Autorizando: {xml}...");
+                    DFeEventHub.RaiseLogDFe(this,FiscalDocument.DataLog, $"Autorizando: {xml}...");
                     autorizados.Add(new autXML
                     {
                         CPF = xml.isCPF() ? xml.toNumeros() : null,
@@ -176,7 +175,7 @@ namespace WelvaRa
             {
                 foreach (var xml in consAut)
                 {
-                    DFeEventHub.RaiseLogDFe(this,NF.DataLog, $"Autorizando: {xml}...");
+                    DFeEventHub.RaiseLogDFe(this,FiscalDocument.DataLog, $"Autorizando: {xml}...");
 
                     autorizados.Add(new autXML
                     {
@@ -187,7 +186,7 @@ namespace WelvaRa
             }
             if (autorizados?.Any() is true)
             {
-                DFeEventHub.RaiseLogDFe(this, NF.DataLog, "Removendo autorizações duplicadas. Aguarde!");
+                DFeEventHub.RaiseLogDFe(this, FiscalDocument.DataLog, "Removendo autorizações duplicadas. Aguarde!");
                 return autorizados.GroupBy(x => x.CNPJ ?? x.CPF).Select(g => g.First()).ToList();
             }
             return null;
@@ -221,13 +220,13 @@ namespace WelvaRa
             return prodEspec;
         }
 
-        private List<det> ObterDet => NF.Itens.Select(BuildItemDetail).ToList();
+        private List<det> ObterDet => FiscalDocument.Itens.Select(BuildItemDetail).ToList();
 
         private List<dup> ObterDup =>
-            this.NF.Duplicatas?.OrderBy(x => x.Vencimento)?.Select(
+            this.FiscalDocument.Duplicatas?.OrderBy(x => x.Vencimento)?.Select(
                 (itemDup, index) =>
                 {
-                                DFeEventHub.RaiseLogDFe(this,NF.DataLog,
+                                DFeEventHub.RaiseLogDFe(this,FiscalDocument.DataLog,
                             $"Duplicata no valor de {itemDup.Valor:C2} com vencimento em {itemDup.Vencimento:d}...");
                                 return new dup
                     {
@@ -237,9 +236,9 @@ namespace WelvaRa
                     };
                 })?.ToList();
 
-        private List<detPag> ObterDetPag => NF.DetalhesPagto?.Select(MapPayment).ToList();
+        private List<detPag> ObterDetPag => FiscalDocument.DetalhesPagto?.Select(MapPayment).ToList();
 
-        private List<obsCont> ObterObsCont => NF.DFiscalObs?.Select(obs => new obsCont
+        private List<obsCont> ObterObsCont => FiscalDocument.DFiscalObs?.Select(obs => new obsCont
         {
             xCampo = obs.xCampo.toSemCaracterEspeciaisNFe().Trim(),
             xTexto = obs.xTexto.toSemCaracterEspeciaisNFe().Trim(),
