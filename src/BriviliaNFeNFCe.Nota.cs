@@ -382,10 +382,10 @@ namespace WelvaRa
 
             if(nfe.infNFe.ide.mod == DFe.Classes.Flags.ModeloDocumento.NFCe)
             {
-                var qrCodeOF = Util.Config.nfceConfig.vQRCode == "1" ? VersaoQrCode.Versao1 : Util.Config.nfceConfig.vQRCode == "2" ? VersaoQrCode.Versao2 : VersaoQrCode.Versao3S;
+                var versaoQrCode = Util.Config.nfceConfig.vQRCode == "1" ? VersaoQrCode.Versao1 : Util.Config.nfceConfig.vQRCode == "2" ? VersaoQrCode.Versao2 : VersaoQrCode.Versao3S;
                 nfe.infNFeSupl = new infNFeSupl();
-                nfe.infNFeSupl.urlChave = ExtinfNFeSupl.ObterUrlConsulta(nfe.infNFeSupl, nfe, qrCodeOF);
-                nfe.infNFeSupl.qrCode = ExtinfNFeSupl.ObterUrlQrCode(nfe.infNFeSupl, nfe, qrCodeOF, Util.Config.nfceConfig.IdCSC, Util.Config.nfceConfig.CSC);
+                nfe.infNFeSupl.urlChave = ExtinfNFeSupl.ObterUrlConsulta(nfe.infNFeSupl, nfe, versaoQrCode);
+                nfe.infNFeSupl.qrCode = ExtinfNFeSupl.ObterUrlQrCode(nfe.infNFeSupl, nfe, versaoQrCode, Util.Config.nfceConfig.IdCSC, Util.Config.nfceConfig.CSC);
                 FiscalDocument.QRCode = nfe.infNFeSupl.qrCode;
             }
 

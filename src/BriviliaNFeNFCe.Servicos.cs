@@ -94,72 +94,72 @@ namespace WelvaRa
                 {
                     DFeEventHub.RaiseLogDFe(this, FiscalDocument.DataLog, $"Enviando XML da {FiscalDocument.ModeloExtenso} para a SEFAZ. Aguarde!");
                     #region Enviar
-                    DFeRetorno DFeRetornoView = new()
+                    DFeRetorno oDFeRetorno = new()
                     {
                         NotaFiscal = nota
                     };
-                    var retorno = DFeRetornoView.NotaFiscal.infNFe.ide.tpEmis != TipoEmissao.teOffLine || reenviarContingenciaOffLineNFCe ? 
-                        oServicoNFe.NFeAutorizacao(int.Parse(FiscalDocument.Lote), IndicadorSincronizacao.Sincrono, new List<NFe.Classes.NFe>() { DFeRetornoView.NotaFiscal }) :
+                    var retorno = oDFeRetorno.NotaFiscal.infNFe.ide.tpEmis != TipoEmissao.teOffLine || reenviarContingenciaOffLineNFCe ? 
+                        oServicoNFe.NFeAutorizacao(int.Parse(FiscalDocument.Lote), IndicadorSincronizacao.Sincrono, new List<NFe.Classes.NFe>() { oDFeRetorno.NotaFiscal }) :
                         new
                             RetornoNFeAutorizacao(null, null, null, new retEnviNFe()
                             {
-                                tpAmb = DFeRetornoView.NotaFiscal.infNFe.ide.tpAmb,
-                                verAplic = DFeRetornoView.NotaFiscal.infNFe.versao,
+                                tpAmb = oDFeRetorno.NotaFiscal.infNFe.ide.tpAmb,
+                                verAplic = oDFeRetorno.NotaFiscal.infNFe.versao,
                                 cStat = 104,
                                 xMotivo = "Emissão em contingência Offline",
-                                dhRecbto = DFeRetornoView.NotaFiscal.infNFe.ide.dhEmi.DateTime,
+                                dhRecbto = oDFeRetorno.NotaFiscal.infNFe.ide.dhEmi.DateTime,
                                 protNFe = new protNFe()
                                 {
                                     infProt = new()
                                     {
                                         cStat = 100,
                                         xMotivo = $"Autorizado o uso da {FiscalDocument.ModeloExtenso} | EM CONTINGÊNCIA",
-                                        tpAmb = DFeRetornoView.NotaFiscal.infNFe.ide.tpAmb,
-                                        verAplic = DFeRetornoView.NotaFiscal.infNFe.versao,
-                                        dhRecbto = DFeRetornoView.NotaFiscal.infNFe.ide.dhEmi.DateTime
+                                        tpAmb = oDFeRetorno.NotaFiscal.infNFe.ide.tpAmb,
+                                        verAplic = oDFeRetorno.NotaFiscal.infNFe.versao,
+                                        dhRecbto = oDFeRetorno.NotaFiscal.infNFe.ide.dhEmi.DateTime
                                     }
                                 }
                             });
-                    DFeRetornoView.Codigo = retorno.Retorno.cStat;
-                    DFeRetornoView.Motivo = retorno.Retorno.xMotivo;
+                    oDFeRetorno.Codigo = retorno.Retorno.cStat;
+                    oDFeRetorno.Motivo = retorno.Retorno.xMotivo;
 
-                    if (DFeRetornoView.Codigo == 104) 
+                    if (oDFeRetorno.Codigo == 104) 
                     {
-                        DFeRetornoView.Codigo = retorno.Retorno.protNFe.infProt.cStat;
-                        DFeRetornoView.Motivo = retorno.Retorno.protNFe.infProt.xMotivo;
-                        DFeRetornoView.InfProt = retorno.Retorno.protNFe.infProt;
-                        DFeRetornoView.Protocolo = DFeRetornoView.InfProt.nProt;
-                        DFeRetornoView.Data = DFeRetornoView.InfProt.dhRecbto.DateTime;
+                        oDFeRetorno.Codigo = retorno.Retorno.protNFe.infProt.cStat;
+                        oDFeRetorno.Motivo = retorno.Retorno.protNFe.infProt.xMotivo;
+                        oDFeRetorno.InfProt = retorno.Retorno.protNFe.infProt;
+                        oDFeRetorno.Protocolo = oDFeRetorno.InfProt.nProt;
+                        oDFeRetorno.Data = oDFeRetorno.InfProt.dhRecbto.DateTime;
 
-                        if (!new[] { 100, 101, 150, 151 }.Contains(DFeRetornoView.Codigo))
+                        if (!new[] { 100, 101, 150, 151 }.Contains(oDFeRetorno.Codigo))
                         {
-                            DFeEventHub.RaiseLogDFe(this, FiscalDocument.DataLog, $"{DFeRetornoView.Codigo} - {DFeRetornoView.Motivo}");
+                            DFeEventHub.RaiseLogDFe(this, FiscalDocument.DataLog, $"{oDFeRetorno.Codigo} - {oDFeRetorno.Motivo}");
 
-                            if (DFeRetornoView.Codigo == 204)
+                            if (oDFeRetorno.Codigo == 204)
                             {
                                 // NFe duplicidade consulta para pegar protocolo
-                                DFeRetornoView.Duplicada = Consultar(DFeRetornoView.NotaFiscal);
+                                oDFeRetorno.Duplicada = Consultar(oDFeRetorno.NotaFiscal);
 
                                 if (DigestValueConfere)
                                 {
                                     // Neste ponto deve ser passado o DFe sendo o da emissão e o da duplicidade (apenas nos campos necessários)
-                                    AnalisarQuandoEnviada(DFeRetornoView.Duplicada, retorno);
+                                    AnalisarQuandoEnviada(oDFeRetorno.Duplicada, retorno);
                                 }
                             }
                         }
                         else
                         {
                             // 100 - Autorizada o uso da NF-e, 150 - Autorizada o uso fora do prazo
-                            AnalisarQuandoEnviada(DFeRetornoView, retorno);
+                            AnalisarQuandoEnviada(oDFeRetorno, retorno);
                         }
                     }
                     else
                     {
-                        DFeEventHub.RaiseLogDFe(this, FiscalDocument.DataLog, $"{DFeRetornoView.Codigo} - {DFeRetornoView.Motivo}");
+                        DFeEventHub.RaiseLogDFe(this, FiscalDocument.DataLog, $"{oDFeRetorno.Codigo} - {oDFeRetorno.Motivo}");
                     }
-                    DFeRetornoView.NF = FiscalDocument;
+                    oDFeRetorno.NF = FiscalDocument;
 
-                    DFeEventHub.RaiseRetDFe(this, DFeRetornoView);
+                    DFeEventHub.RaiseRetDFe(this, oDFeRetorno);
                     #endregion Enviar
                 }
                 catch (Exception ex)

@@ -160,27 +160,27 @@ namespace WelvaRa
             var autorizados = new List<autXML>();
             if (FiscalDocument.NFeCNPJAutorizados?.Any() is true)
             {
-                foreach (var xml in FiscalDocument.NFeCNPJAutorizados)
+                foreach (var cpfCnpj in FiscalDocument.NFeCNPJAutorizados)
                 {
-                    DFeEventHub.RaiseLogDFe(this,FiscalDocument.DataLog, $"Autorizando: {xml}...");
+                    DFeEventHub.RaiseLogDFe(this,FiscalDocument.DataLog, $"Autorizando: {cpfCnpj}...");
                     autorizados.Add(new autXML
                     {
-                        CPF = xml.isCPF() ? xml.toNumeros() : null,
-                        CNPJ = xml.isCNPJ() ? xml.toSoLetrasNumeros() : null
+                        CPF = cpfCnpj.isCPF() ? cpfCnpj.toNumeros() : null,
+                        CNPJ = cpfCnpj.isCNPJ() ? cpfCnpj.toSoLetrasNumeros() : null
                     });
                 }
             }
             var consAut = BLLCPFCNPJAutorizado.Listar(true);
             if (consAut?.Any() is true)
             {
-                foreach (var xml in consAut)
+                foreach (var cpfCnpj in consAut)
                 {
-                    DFeEventHub.RaiseLogDFe(this,FiscalDocument.DataLog, $"Autorizando: {xml}...");
+                    DFeEventHub.RaiseLogDFe(this,FiscalDocument.DataLog, $"Autorizando: {cpfCnpj}...");
 
                     autorizados.Add(new autXML
                     {
-                        CPF = xml.isCPF() ? xml.toNumeros() : null,
-                        CNPJ = xml.isCNPJ() ? xml.toSoLetrasNumeros() : null
+                        CPF = cpfCnpj.isCPF() ? cpfCnpj.toNumeros() : null,
+                        CNPJ = cpfCnpj.isCNPJ() ? cpfCnpj.toSoLetrasNumeros() : null
                     });
                 }
             }

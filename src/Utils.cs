@@ -107,14 +107,14 @@ namespace WelvaRa
 
         public static System.Drawing.Image LoadImage(string path)
         {
-            using (var ms = new FileStream(path, FileMode.Open, FileAccess.Read))
+            using (var fs = new FileStream(path, FileMode.Open, FileAccess.Read))
             {
-                var ms2 = new System.IO.MemoryStream(); // aberto enquanto a imagem existir, como o GDI+ exige
-                ms.CopyTo(ms2);
+                var ms = new System.IO.MemoryStream(); // aberto enquanto a imagem existir, como o GDI+ exige
+                fs.CopyTo(ms);
 
-                ms2.Position = 0;
+                ms.Position = 0;
 
-                return System.Drawing.Image.FromStream(ms2);
+                return System.Drawing.Image.FromStream(ms);
             }
         }
 
