@@ -61,22 +61,22 @@ namespace WelvaRa
 
 
         /// <summary>
-        /// Diretorio onde ficam os arquivos MP enviados no processo de Envio, ConsultarReciboLote, ...
+        /// Diretorio onde ficam os arquivos do MDF-e enviados no processo de Envio, ConsultarReciboLote, ...
         /// </summary>
         private static string DiretorioTemp => Path.Combine(DiretorioArquivos, "tempMDFe");
 
         /// <summary>
-        /// Diretório de log's da biblioteca da ZeusBiblioteca
+        /// Diretório de log's da biblioteca de MDF-e
         /// </summary>
         private static string DiretorioLog => Path.Combine(DiretorioArquivos, "LogMDFe");
 
         /// <summary>
-        /// Diretório onde ficam os arquivos xml do MP protocolados pela SEFAZ
+        /// Diretório onde ficam os arquivos xml do MDF-e protocolados pela SEFAZ
         /// </summary>
         private static string DiretorioProc => Path.Combine(DiretorioArquivos, "procMDFe");
 
         /// <summary>
-        /// Diretório onde ficam os arquivos de DAMPE emitidos
+        /// Diretório onde ficam os arquivos de DAMDFE emitidos
         /// </summary>
         private static string DiretorioPdf => System.IO.Path.Combine(DiretorioArquivos, "PDF", "MDFe");
 
@@ -445,7 +445,7 @@ namespace WelvaRa
 
             DFeEventHub.RaiseLogDFe(this, MF?.DataLog, "Montando informações de descarga...", false);
             var itens = MF.Itens.OrderBy(o => o.Cidade.codCidade.CodigoIBGE).ToList();
-            var infMunDecargas =
+            var infMunDescargas =
                 itens.GroupBy(i => i.Cidade.codCidade.CodigoIBGE)
                     .Select(g =>
                     {
@@ -471,7 +471,7 @@ namespace WelvaRa
                         return munDescarga;
                     }).OrderBy(m => m.CMunDescarga).ToList();
 
-            mdfe.InfMDFe.InfDoc.InfMunDescarga = infMunDecargas;
+            mdfe.InfMDFe.InfDoc.InfMunDescarga = infMunDescargas;
             DFeEventHub.RaiseLogDFe(this, MF?.DataLog, "Configurando totais...", false);
 
             mdfe.InfMDFe.Tot.QNFe = MF.QtdNFe;
@@ -802,7 +802,7 @@ namespace WelvaRa
                 DFeEventHub.RaiseLogDFe(this, MF?.DataLog, "Encerrando MDF-e. Aguarde...", false);
 
                 CarregarConfiguracoesMDFe();
-                var svcCancela = new ServicoMDFeEvento();
+                var svcEvento = new ServicoMDFeEvento();
 
                 var mdfe = new MDFe.Classes.Informacoes.MDFe();
                 mdfe.InfMDFe.Id = "MDFe" + (chave ?? MF.ChaveMDFe);
@@ -810,7 +810,7 @@ namespace WelvaRa
                 mdfe.InfMDFe.Emit.EnderEmit.UF = (DFe.Classes.Entidades.Estado)(int)Modelos.Util.EmitentePadrao.codEstado;
                 mdfe.InfMDFe.Emit.EnderEmit.CMun = Modelos.Util.EmitentePadrao.CodCidade.CodigoIBGE;
 
-                var retorno = svcCancela.MDFeEventoEncerramentoMDFeEventoEncerramento(mdfe, 1, protocolo ?? MF.ProtAutorizacao);
+                var retorno = svcEvento.MDFeEventoEncerramentoMDFeEventoEncerramento(mdfe, 1, protocolo ?? MF.ProtAutorizacao);
 
                 DFeRetorno dFeRetorno = new DFeRetorno() { Status = MF?.Status ?? "AU", Chave = (chave ?? MF.ChaveMDFe) };
                 DFeEventHub.RaiseLogDFe(this, MF?.DataLog, $"{retorno.InfEvento.CStat} - {retorno.InfEvento.XMotivo}", false);
@@ -857,13 +857,13 @@ namespace WelvaRa
             DFeEventHub.RaiseLogDFe(this, MF?.DataLog, $"{condutor.Nome} - {condutor.CPF}", false);
             CarregarConfiguracoesMDFe();
 
-            var svcCancela = new ServicoMDFeEvento();
+            var svcEvento = new ServicoMDFeEvento();
             var mdfe = new MDFe.Classes.Informacoes.MDFe();
             mdfe.InfMDFe.Id = "MDFe" + MF.ChaveMDFe; // ID do MDF-e
             mdfe.InfMDFe.Emit.CNPJ = Auxiliar.Converter.toNumeros(Modelos.Util.EmitentePadrao.CNPJ);
             mdfe.InfMDFe.Emit.EnderEmit.UF = (DFe.Classes.Entidades.Estado)(int)Modelos.Util.EmitentePadrao.codEstado;
 
-            var retorno = svcCancela.MDFeEventoIncluirCondutor(mdfe, 1, condutor.Nome, Auxiliar.Converter.toNumeros(condutor.CPF));
+            var retorno = svcEvento.MDFeEventoIncluirCondutor(mdfe, 1, condutor.Nome, Auxiliar.Converter.toNumeros(condutor.CPF));
 
             if (retorno != null && retorno.InfEvento != null)
             {
@@ -905,9 +905,9 @@ namespace WelvaRa
                 CarregarConfiguracoesMDFe();
 
                 var svc = new ServicoMDFeConsultaNaoEncerrados();
-                var servico = svc.MDFeConsultaNaoEncerrados(Modelos.Util.EmitentePadrao.CNPJ_SemFormatacao);
+                var retorno = svc.MDFeConsultaNaoEncerrados(Modelos.Util.EmitentePadrao.CNPJ_SemFormatacao);
 
-                foreach (var item in servico.InfMDFe)
+                foreach (var item in retorno.InfMDFe)
                 {
                     Auxiliar.ChaveNFe ch = new Auxiliar.ChaveNFe(item.ChMDFe);
 
@@ -930,7 +930,7 @@ namespace WelvaRa
         }
 
         /// <summary>
-        /// Gera e imprime o DAMPE
+        /// Gera e imprime o DAMDFE
         /// </summary>
         /// <returns>Retorna o Caminho do arquivo</returns>
         public string GerarPDFdoDAMDFe(string procMDFeXML = null)
@@ -970,7 +970,7 @@ namespace WelvaRa
                     throw new Exception("MDF-e sem protocolo de autorização!");
                 }
 
-                var danfe = new DamdfeFrMDFe(mdfe, new ConfiguracaoDamdfe
+                var damdfe = new DamdfeFrMDFe(mdfe, new ConfiguracaoDamdfe
                 {
                     Logomarca = File.ReadAllBytes(Path.Combine(DiretorioArquivos, "logo.jpg")),
                     DocumentoCancelado = MF.Cancelado,
@@ -979,10 +979,10 @@ namespace WelvaRa
                     QuebrarLinhasObservacao = true
                 }, file);
 
-                if (danfe != null)
+                if (damdfe != null)
                 {
                     file = System.IO.Path.Combine(DiretorioPdf, $"MDFe-{MF.Serie:D3}-58-{MF.Numero:D9}.pdf");
-                    danfe.ExportarPdf(file);
+                    damdfe.ExportarPdf(file);
                     return file;
                 }
             }
