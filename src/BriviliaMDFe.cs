@@ -192,7 +192,7 @@ namespace WelvaRa
             //Define o ambiente que será utilizado. 1 - Produção; 2 - Homologação;
             MDFeConfiguracao.Instancia.VersaoWebService.TipoAmbiente = (Modelos.Util.EmitentePadrao.mdfeConfig.tpAmb == 1 ? TipoAmbiente.Producao : TipoAmbiente.Homologacao);
 
-            MDFeConfiguracao.Instancia.VersaoWebService.UfEmitente = (DFe.Classes.Entidades.Estado)(int)Modelos.Util.EmitentePadrao.codEstado;
+            MDFeConfiguracao.Instancia.VersaoWebService.UfEmitente = (DFe.Classes.Entidades.Estado)Modelos.Util.EmitentePadrao.codEstado;
 
             MDFeConfiguracao.Instancia.VersaoWebService.TimeOut = 10000;
 
@@ -230,7 +230,7 @@ namespace WelvaRa
         {
             var mdfe = new MDFe.Classes.Informacoes.MDFe();
             DFeEventHub.RaiseLogDFe(this, MF?.DataLog, "Configurando seção IDE...", false);
-            mdfe.InfMDFe.Ide.CUF = (DFe.Classes.Entidades.Estado)(int)Modelos.Util.EmitentePadrao.codEstado;
+            mdfe.InfMDFe.Ide.CUF = (DFe.Classes.Entidades.Estado)Modelos.Util.EmitentePadrao.codEstado;
             mdfe.InfMDFe.Ide.TpAmb = (MF.TpAmb == Modelos.AmbienteMDFe.Homologacao ? TipoAmbiente.Homologacao : TipoAmbiente.Producao);
             mdfe.InfMDFe.Ide.TpEmit = (MF.TpEmit == Modelos.TipoEmitenteMDFe.TerceiroTransportadorCarga ? MDFeTipoEmitente.TransportadorCargaPropria : MDFeTipoEmitente.PrestadorServicoDeTransporte);
             mdfe.InfMDFe.Ide.Mod = DFe.Classes.Flags.ModeloDocumento.MDFe;
@@ -243,8 +243,8 @@ namespace WelvaRa
             mdfe.InfMDFe.Ide.ProcEmi = MDFeIdentificacaoProcessoEmissao.EmissaoComAplicativoContribuinte;
             mdfe.InfMDFe.Ide.VerProc = "201910";
 
-            mdfe.InfMDFe.Ide.UFIni = (DFe.Classes.Entidades.Estado)(int)MF.EstadoCarreg.codEstado;
-            mdfe.InfMDFe.Ide.UFFim = (DFe.Classes.Entidades.Estado)(int)MF.EstadoDescar.codEstado;
+            mdfe.InfMDFe.Ide.UFIni = (DFe.Classes.Entidades.Estado)MF.EstadoCarreg.codEstado;
+            mdfe.InfMDFe.Ide.UFFim = (DFe.Classes.Entidades.Estado)MF.EstadoDescar.codEstado;
             if (MF.TpTransp > 0) // Se N for de operação própria, a TAG deve ser exibida no XML.
                 mdfe.InfMDFe.Ide.TpTransp = (MDFeTpTransp)MF.TpTransp;
 
@@ -269,7 +269,7 @@ namespace WelvaRa
             mdfe.InfMDFe.Emit.EnderEmit.CMun = Modelos.Util.EmitentePadrao.CodCidade.CodigoIBGE;
             mdfe.InfMDFe.Emit.EnderEmit.XMun = Modelos.Util.EmitentePadrao.Cidade;
             mdfe.InfMDFe.Emit.EnderEmit.CEP = long.Parse(Modelos.Util.EmitentePadrao.CEP);
-            mdfe.InfMDFe.Emit.EnderEmit.UF = (DFe.Classes.Entidades.Estado)(int)Modelos.Util.EmitentePadrao.codEstado;
+            mdfe.InfMDFe.Emit.EnderEmit.UF = (DFe.Classes.Entidades.Estado)Modelos.Util.EmitentePadrao.codEstado;
 
             mdfe.InfMDFe.Emit.EnderEmit.Fone = Auxiliar.Converter.toNumeros(Modelos.Util.EmitentePadrao.Fone);
             mdfe.InfMDFe.Emit.EnderEmit.Email = Modelos.Util.EmitentePadrao.Email;
@@ -289,8 +289,8 @@ namespace WelvaRa
                 proprietario.XNome = MF.Veiculo.Nome;
                 proprietario.RNTRC = MF.Veiculo.RNTRC.ToString("D8");
                 proprietario.IE = Auxiliar.Converter.toNumeros(MF.Veiculo.IE);
-                proprietario.UF = (DFe.Classes.Entidades.Estado)(int)MF.Veiculo.IEUF.codEstado;
-                proprietario.MDFeTpProp = (MDFeTpProp)(int)MF.Veiculo.tpProp;
+                proprietario.UF = (DFe.Classes.Entidades.Estado)MF.Veiculo.IEUF.codEstado;
+                proprietario.MDFeTpProp = (MDFeTpProp)MF.Veiculo.tpProp;
             }
 
             List<MDFeVeicReboque> listReboques = null;
@@ -307,8 +307,8 @@ namespace WelvaRa
                     proprietarioReboque.XNome = MF.Reboque.Nome;
                     proprietarioReboque.RNTRC = MF.Reboque.RNTRC.ToString("D8");
                     proprietarioReboque.IE = Auxiliar.Converter.toNumeros(MF.Reboque.IE);
-                    proprietarioReboque.UF = (DFe.Classes.Entidades.Estado)(int)MF.Reboque.IEUF.codEstado;
-                    proprietarioReboque.MDFeTpProp = (MDFeTpProp)(int)MF.Reboque.tpProp;
+                    proprietarioReboque.UF = (DFe.Classes.Entidades.Estado)MF.Reboque.IEUF.codEstado;
+                    proprietarioReboque.MDFeTpProp = (MDFeTpProp)MF.Reboque.tpProp;
                 }
 
                 listReboques = new List<MDFeVeicReboque>
@@ -317,11 +317,11 @@ namespace WelvaRa
                          {
                              Placa = MF.Reboque.Placa,
                              RENAVAM = !string.IsNullOrEmpty(MF.Reboque.RENAVAM) ? MF.Reboque.RENAVAM : null,
-                             UF = (DFe.Classes.Entidades.Estado)(int)MF.Reboque.UF.codEstado,
+                             UF = (DFe.Classes.Entidades.Estado)MF.Reboque.UF.codEstado,
                              Tara = (int)MF.Reboque.Tara,
                              CapM3 = (int)MF.Reboque.CapacidadeM3,
                              CapKG = (int)MF.Reboque.CapacidadeKG,
-                             TpCar = (MDFeTpCar)(int)MF.Reboque.TipoCarroceria,
+                             TpCar = (MDFeTpCar)MF.Reboque.TipoCarroceria,
                              Prop = proprietarioReboque,
                         }
                     };
@@ -355,13 +355,13 @@ namespace WelvaRa
                 {
                     Placa = MF.Veiculo.Placa,
                     RENAVAM = !String.IsNullOrEmpty(MF.Veiculo.RENAVAM) ? MF.Veiculo.RENAVAM : null,
-                    UF = (DFe.Classes.Entidades.Estado)(int)MF.Veiculo.UF.codEstado,
+                    UF = (DFe.Classes.Entidades.Estado)MF.Veiculo.UF.codEstado,
                     Tara = (int)MF.Veiculo.Tara,
                     CapM3 = (int)MF.Veiculo.CapacidadeM3,
                     CapKG = (int)MF.Veiculo.CapacidadeKG,
                     Condutor = listCondutores,
-                    TpRod = (MDFeTpRod)(int)MF.Veiculo.TipoRodado,
-                    TpCar = (MDFeTpCar)(int)MF.Veiculo.TipoCarroceria,
+                    TpRod = (MDFeTpRod)MF.Veiculo.TipoRodado,
+                    TpCar = (MDFeTpCar)MF.Veiculo.TipoCarroceria,
                     Prop = proprietario
                 },
                 VeicReboque = listReboques,
@@ -627,7 +627,7 @@ namespace WelvaRa
             var mdfe = new MDFe.Classes.Informacoes.MDFe();
             mdfe.InfMDFe.Id = "MDFe" + MF.ChaveMDFe; // ID do envio para ser cancelado
             mdfe.InfMDFe.Emit.CNPJ = Auxiliar.Converter.toNumeros(Modelos.Util.EmitentePadrao.CNPJ);
-            mdfe.InfMDFe.Emit.EnderEmit.UF = (DFe.Classes.Entidades.Estado)(int)Modelos.Util.EmitentePadrao.codEstado;
+            mdfe.InfMDFe.Emit.EnderEmit.UF = (DFe.Classes.Entidades.Estado)Modelos.Util.EmitentePadrao.codEstado;
 
             var retornoCancelamento = svcCancela.MDFeEventoCancelar(mdfe, 1, MF.ProtAutorizacao, MF.MotivoCancelamento);
 
@@ -807,7 +807,7 @@ namespace WelvaRa
                 var mdfe = new MDFe.Classes.Informacoes.MDFe();
                 mdfe.InfMDFe.Id = "MDFe" + (chave ?? MF.ChaveMDFe);
                 mdfe.InfMDFe.Emit.CNPJ = Auxiliar.Converter.toNumeros(Modelos.Util.EmitentePadrao.CNPJ);
-                mdfe.InfMDFe.Emit.EnderEmit.UF = (DFe.Classes.Entidades.Estado)(int)Modelos.Util.EmitentePadrao.codEstado;
+                mdfe.InfMDFe.Emit.EnderEmit.UF = (DFe.Classes.Entidades.Estado)Modelos.Util.EmitentePadrao.codEstado;
                 mdfe.InfMDFe.Emit.EnderEmit.CMun = Modelos.Util.EmitentePadrao.CodCidade.CodigoIBGE;
 
                 var retorno = svcEvento.MDFeEventoEncerramentoMDFeEventoEncerramento(mdfe, 1, protocolo ?? MF.ProtAutorizacao);
@@ -861,7 +861,7 @@ namespace WelvaRa
             var mdfe = new MDFe.Classes.Informacoes.MDFe();
             mdfe.InfMDFe.Id = "MDFe" + MF.ChaveMDFe; // ID do MDF-e
             mdfe.InfMDFe.Emit.CNPJ = Auxiliar.Converter.toNumeros(Modelos.Util.EmitentePadrao.CNPJ);
-            mdfe.InfMDFe.Emit.EnderEmit.UF = (DFe.Classes.Entidades.Estado)(int)Modelos.Util.EmitentePadrao.codEstado;
+            mdfe.InfMDFe.Emit.EnderEmit.UF = (DFe.Classes.Entidades.Estado)Modelos.Util.EmitentePadrao.codEstado;
 
             var retorno = svcEvento.MDFeEventoIncluirCondutor(mdfe, 1, condutor.Nome, Auxiliar.Converter.toNumeros(condutor.CPF));
 
@@ -998,7 +998,7 @@ namespace WelvaRa
             DFeEventHub.RaiseLogDFe(this, MF.DataLog, "Verificando percurso informado...", false);
             return new MDFeInfPercurso
             {
-                UFPer = (DFe.Classes.Entidades.Estado)(int)percurso.UF.codEstado
+                UFPer = (DFe.Classes.Entidades.Estado)percurso.UF.codEstado
             };
         }
     }

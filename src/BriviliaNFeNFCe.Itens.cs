@@ -36,9 +36,9 @@ namespace WelvaRa
                                 "NOTA FISCAL EMITIDA EM AMBIENTE DE HOMOLOGACAO - SEM VALOR FISCAL" :
                                      Utils.CortaTexto(Utils.LimparTextoXml(itemProd.Descricao.Replace("–", "-"), 0, true), 120).Trim()),
                       NCM = ((itemProd.Tipo != 9) ? itemProd.NCM.ToString("D8") : null),
-                      CEST = itemProd.CEST > 0 ? ((int)itemProd.CEST).ToString("D7") : null,
+                      CEST = itemProd.CEST > 0 ? itemProd.CEST.ToString("D7") : null,
                       EXTIPI = (!String.IsNullOrEmpty(itemProd.ExTIPI) ? itemProd.ExTIPI : null),
-                      CFOP = (int)itemProd.CFOP,
+                      CFOP = itemProd.CFOP,
                       cEAN = itemProd.EAN_XmlComercial,
                       uCom = itemProd.UnidComercial.Trim(),
                       qCom = itemProd.QtdeComercial,
@@ -66,15 +66,15 @@ namespace WelvaRa
                             vBC = itemProd.BCISS,
                             vAliq = itemProd.ALIQT_ISS,
                             vISSQN = itemProd.ValorISS,
-                            cMunFG =  (long)itemProd.CodCidadeISS,
+                            cMunFG =  itemProd.CodCidadeISS,
                             cListServ = itemProd.ListaServico.ToString("D4"),
                             vDeducao = (itemProd.ISSValDeducoes > 0 ? (decimal?)itemProd.ISSValDeducoes : null),
                             vOutro = (itemProd.ISSOutrasRetencoes > 0 ? (decimal?)itemProd.ISSOutrasRetencoes : null),
                             vDescIncond = (itemProd.ISSDescIncondic > 0 ? (decimal?)itemProd.ISSDescIncondic : null),
                             vDescCond = (itemProd.ISSDescCondic > 0 ? (decimal?)itemProd.ISSDescCondic : null),
                             vISSRet = (itemProd.ISSValRetencao > 0 ? (decimal?)itemProd.ISSValRetencao : null),
-                            indISS = (NFe.Classes.Informacoes.Detalhe.Tributacao.Municipal.IndicadorISS)((int)itemProd.ISSExigibilidade),
-                            cMun = itemProd.ISSCodCidadeIncid <= 0 ? (long?) null : (long) itemProd.ISSCodCidadeIncid,
+                            indISS = (NFe.Classes.Informacoes.Detalhe.Tributacao.Municipal.IndicadorISS)itemProd.ISSExigibilidade,
+                            cMun = itemProd.ISSCodCidadeIncid <= 0 ? (long?) null : itemProd.ISSCodCidadeIncid,
                             nProcesso = (!String.IsNullOrEmpty(itemProd.ISSNumProcesso) ? itemProd.ISSNumProcesso : null),
                             indIncentivo = (itemProd.ISSIncFiscal ? NFe.Classes.Informacoes.Detalhe.Tributacao.Municipal.indIncentivo.iiSim : NFe.Classes.Informacoes.Detalhe.Tributacao.Municipal.indIncentivo.iiNao)
                       },
@@ -91,7 +91,7 @@ namespace WelvaRa
                                         {
                                             CST = Csticms.Cst00,
                                             orig = (OrigemMercadoria)int.Parse(itemProd.idTabelaA),
-                                            modBC = ((DeterminacaoBaseIcms)(int)itemProd.MOD_BC_ICMS),
+                                            modBC = ((DeterminacaoBaseIcms)itemProd.MOD_BC_ICMS),
                                             vBC = itemProd.BC_ICMS,
                                             pICMS = itemProd.ALIQT_ICMS,
                                             vICMS = itemProd.ICMS,
@@ -121,14 +121,14 @@ namespace WelvaRa
                                             vBCST = itemProd.BC_ICMS_ST,
                                             pRedBCST = (itemProd.P_RED_BC_ICMS_ST > 0 ? (decimal?)itemProd.P_RED_BC_ICMS_ST : null),
                                             pMVAST = (itemProd.P_MARG_VAL_ADIC_ICMS_ST > 0 ? (decimal?)itemProd.P_MARG_VAL_ADIC_ICMS_ST : null),
-                                            modBCST = (DeterminacaoBaseIcmsSt)(int)itemProd.MOD_BC_ICMS_ST,
-                                            motDesICMSST = itemProd.MOTIVO_DESON_ICMS <= 0 ? (MotivoDesoneracaoIcmsSt?)null : (MotivoDesoneracaoIcmsSt)(int)itemProd.MOTIVO_DESON_ICMS,
+                                            modBCST = (DeterminacaoBaseIcmsSt)itemProd.MOD_BC_ICMS_ST,
+                                            motDesICMSST = itemProd.MOTIVO_DESON_ICMS <= 0 ? (MotivoDesoneracaoIcmsSt?)null : (MotivoDesoneracaoIcmsSt)itemProd.MOTIVO_DESON_ICMS,
                                             pFCP = (itemProd.pFCP > 0 ? (decimal?)itemProd.pFCP : null),
                                             vBCFCP = (itemProd.vBCFCP > 0 ? (decimal?)itemProd.vBCFCP : null),
                                             vICMS = itemProd.ICMS,
                                             pICMS = itemProd.ALIQT_ICMS,
                                             vBC = itemProd.BC_ICMS,
-                                            modBC = ((DeterminacaoBaseIcms)(int)itemProd.MOD_BC_ICMS),
+                                            modBC = ((DeterminacaoBaseIcms)itemProd.MOD_BC_ICMS),
                                             vICMSSTDeson = itemProd.ICMSDeson > 0 ? (decimal?)itemProd.ICMSDeson : null,
                                         } :
                                     itemProd.idTabelaB == "15" ?
@@ -143,7 +143,7 @@ namespace WelvaRa
                                             adRemICMSReten = decimal.Parse(itemProd.adRemICMSReten, CultureInfo.InvariantCulture),
                                             vICMSMonoReten = decimal.Parse(itemProd.vICMSMonoReten, CultureInfo.InvariantCulture),
                                             pRedAdRem = string.IsNullOrEmpty(itemProd.pRedAdRem) ? (decimal?)null : decimal.Parse(itemProd.pRedAdRem, CultureInfo.InvariantCulture),
-                                            motRedAdRem = itemProd.motRedAdRem <= 0 ? (int?)null : (int)itemProd.motRedAdRem,
+                                            motRedAdRem = itemProd.motRedAdRem <= 0 ? (int?)null : itemProd.motRedAdRem,
                                         } :
                                     itemProd.idTabelaB == "20" ?
                                         (ICMSBasico)new ICMS20
@@ -162,14 +162,14 @@ namespace WelvaRa
                                             vICMS = itemProd.ICMS,
                                             vBC = itemProd.BC_ICMS,
                                             pRedBC = itemProd.P_RED_BC_ICMS,
-                                            modBC = (DeterminacaoBaseIcms)(int)itemProd.MOD_BC_ICMS,
+                                            modBC = (DeterminacaoBaseIcms)itemProd.MOD_BC_ICMS,
                                         } :
                                     itemProd.idTabelaB == "30" ?
                                         (ICMSBasico)new ICMS30
                                         {
                                             CST = Csticms.Cst30,
                                             orig = (OrigemMercadoria)int.Parse(itemProd.idTabelaA),
-                                            modBCST = (DeterminacaoBaseIcmsSt)(int)itemProd.MOD_BC_ICMS_ST,
+                                            modBCST = (DeterminacaoBaseIcmsSt)itemProd.MOD_BC_ICMS_ST,
                                             pMVAST = (itemProd.P_MARG_VAL_ADIC_ICMS_ST > 0 ? (decimal?)itemProd.P_MARG_VAL_ADIC_ICMS_ST : null),
                                             pRedBCST = (itemProd.P_RED_BC_ICMS_ST > 0 ? (decimal?)itemProd.P_RED_BC_ICMS_ST : null),
                                             vBCST = itemProd.BC_ICMS_ST,
@@ -234,11 +234,11 @@ namespace WelvaRa
                                             vBCFCPSTRet = (itemProd.vBCFCPSTRet > 0 ? (decimal?)itemProd.vBCFCPSTRet : null),
                                             pFCPSTRet = (itemProd.pFCPSTRet > 0 ? (decimal?)itemProd.pFCPSTRet : null),
                                             vFCPSTRet = (itemProd.vFCPSTRet > 0 ? (decimal?)itemProd.vFCPSTRet : null),
-                                            pST = new decimal?(itemProd.pST),
-                                            vICMSSTRet = new decimal?(itemProd.ICMS_ST_RETIDO_ANTERIORMENTE),
-                                            vBCSTRet = new decimal?(itemProd.BC_ICMS_ST_RETIDO_ANTERIORMENTE),
+                                            pST = itemProd.pST,
+                                            vICMSSTRet = itemProd.ICMS_ST_RETIDO_ANTERIORMENTE,
+                                            vBCSTRet = itemProd.BC_ICMS_ST_RETIDO_ANTERIORMENTE,
                                             pICMSEfet = (itemProd.pICMSEfet > 0 ? (decimal?)itemProd.pICMSEfet : null),
-                                            vICMSSubstituto = new decimal?(itemProd.vICMSSubstituto),
+                                            vICMSSubstituto = itemProd.vICMSSubstituto,
                                             vICMSEfet = (itemProd.vICMSEfet > 0 ? (decimal?)itemProd.vICMSEfet : null),
                                             vBCEfet = (itemProd.vBCEfet > 0 ? (decimal?)itemProd.vBCEfet : null),
                                             pRedBCEfet = (itemProd.pRedBCEfet > 0 ? (decimal?)itemProd.pRedBCEfet : null),
@@ -258,7 +258,7 @@ namespace WelvaRa
                                         {
                                             CST = Csticms.Cst70,
                                             orig = (OrigemMercadoria)int.Parse(itemProd.idTabelaA),
-                                            modBCST = (DeterminacaoBaseIcmsSt)(int)itemProd.MOD_BC_ICMS_ST,
+                                            modBCST = (DeterminacaoBaseIcmsSt)itemProd.MOD_BC_ICMS_ST,
                                             pMVAST = itemProd.P_MARG_VAL_ADIC_ICMS_ST > 0 ? (decimal?)itemProd.P_MARG_VAL_ADIC_ICMS_ST : null,
                                             pRedBCST = itemProd.P_RED_BC_ICMS_ST > 0 ? (decimal?)itemProd.P_RED_BC_ICMS_ST : null,
                                             vBCST = itemProd.BC_ICMS_ST,
@@ -274,7 +274,7 @@ namespace WelvaRa
                                             motDesICMSST = itemProd.MOTIVO_DESON_ICMS <= 0 ? (MotivoDesoneracaoIcmsSt?)null : (MotivoDesoneracaoIcmsSt?)itemProd.MOTIVO_DESON_ICMS,
                                             pFCP = itemProd.pFCP > 0 ? (decimal?)itemProd.pFCP : null,
                                             vICMSSTDeson = itemProd.ICMSDeson > 0 ? (decimal?)itemProd.ICMSDeson : null,
-                                            modBC = (DeterminacaoBaseIcms)(int)itemProd.MOD_BC_ICMS,
+                                            modBC = (DeterminacaoBaseIcms)itemProd.MOD_BC_ICMS,
                                             pRedBC = itemProd.P_RED_BC_ICMS,
                                             pICMS = itemProd.ALIQT_ICMS,
                                             vICMS = itemProd.ICMS,
@@ -339,7 +339,7 @@ namespace WelvaRa
                                             vBCST = itemProd.BC_ICMS_ST,
                                             pRedBCST = (itemProd.P_RED_BC_ICMS_ST > 0 ? (decimal?)itemProd.P_RED_BC_ICMS_ST : null),
                                             pMVAST = (itemProd.P_MARG_VAL_ADIC_ICMS_ST > 0 ? (decimal?)itemProd.P_MARG_VAL_ADIC_ICMS_ST : null),
-                                            modBCST = (DeterminacaoBaseIcmsSt)(int)itemProd.MOD_BC_ICMS_ST,
+                                            modBCST = (DeterminacaoBaseIcmsSt)itemProd.MOD_BC_ICMS_ST,
                                             pCredSN = itemProd.ALIQT_APLIC_CALC_CREDITO,
                                         } :
                                     new[] { "202", "203" }.Contains(itemProd.idTabelaB) ?
@@ -354,7 +354,7 @@ namespace WelvaRa
                                             pICMSST = itemProd.ALIQT_ICMS_ST,
                                             pRedBCST = (itemProd.P_RED_BC_ICMS_ST > 0 ? (decimal?)itemProd.P_RED_BC_ICMS_ST : null),
                                             pMVAST = (itemProd.P_MARG_VAL_ADIC_ICMS_ST > 0 ? (decimal?)itemProd.P_MARG_VAL_ADIC_ICMS_ST : null),
-                                            modBCST = (DeterminacaoBaseIcmsSt)(int)itemProd.MOD_BC_ICMS_ST,
+                                            modBCST = (DeterminacaoBaseIcmsSt)itemProd.MOD_BC_ICMS_ST,
                                             vFCPST = (itemProd.vFCPST > 0 ? (decimal?)itemProd.vFCPST : null),
                                         } :
                                     itemProd.idTabelaB == "500" ?
@@ -432,12 +432,12 @@ namespace WelvaRa
                                    vBCST = itemProd.BC_ICMS_ST,
                                    pRedBCST = itemProd.P_RED_BC_ICMS_ST <= 0 ? null : (decimal?)itemProd.P_RED_BC_ICMS_ST,
                                    pMVAST = itemProd.P_MARG_VAL_ADIC_ICMS_ST <= 0 ? null : (decimal?)itemProd.P_MARG_VAL_ADIC_ICMS_ST,
-                                   modBCST = (DeterminacaoBaseIcmsSt)(int)itemProd.MOD_BC_ICMS_ST,
+                                   modBCST = (DeterminacaoBaseIcmsSt)itemProd.MOD_BC_ICMS_ST,
                                    vICMS = itemProd.ICMS,
                                    UFST = itemProd.UF_ICMS_ST_DEVID_OPER,
                                    pRedBC = itemProd.P_RED_BC_ICMS <= 0 ? null : (decimal?)itemProd.P_RED_BC_ICMS,
                                    vBC = itemProd.BC_ICMS,
-                                   modBC = (DeterminacaoBaseIcms)(int)itemProd.MOD_BC_ICMS,
+                                   modBC = (DeterminacaoBaseIcms)itemProd.MOD_BC_ICMS,
                                    pBCOp = itemProd.P_BC_OPE_PRO
                                 }
                       },
@@ -511,7 +511,7 @@ namespace WelvaRa
                                     pPIS = (itemProd.TipoCalculoPIS == "Percentual" ? (decimal?)itemProd.PISAliquota_P : null),
                                     qBCProd = (itemProd.TipoCalculoPIS != "Percentual" ? (decimal?)itemProd.PISQtdVendida : null),
                                     vAliqProd = (itemProd.TipoCalculoPIS != "Percentual" ? (decimal?)itemProd.PISAliquota_V : null),
-                                    vPIS = (decimal?)itemProd.PIS
+                                    vPIS = itemProd.PIS
                                     }
                                 },
 
@@ -556,7 +556,7 @@ namespace WelvaRa
                                     pCOFINS = (itemProd.TipoCalculoCOFINS == "Percentual" ? (decimal?)itemProd.COFINSAliquota_P : null),
                                     qBCProd = (itemProd.TipoCalculoCOFINS != "Percentual" ? (decimal?)itemProd.COFINSQtdVendida : null),
                                     vAliqProd = (itemProd.TipoCalculoCOFINS != "Percentual" ? (decimal?)itemProd.COFINSAliquota_V : null),
-                                    vCOFINS = (decimal?)itemProd.COFINS
+                                    vCOFINS = itemProd.COFINS
                                     }
                                 },
 

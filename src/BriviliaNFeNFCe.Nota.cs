@@ -273,8 +273,8 @@ namespace WelvaRa
                             vBCRet = FiscalDocument.TranspBaseCalculo,
                             pICMSRet = FiscalDocument.TranspAliquota,
                             vICMSRet = FiscalDocument.TranspICMSRetido,
-                            CFOP = (int)FiscalDocument.TranspCFOP,
-                            cMunFG = (long)FiscalDocument.TranspCodCidade
+                            CFOP = FiscalDocument.TranspCFOP,
+                            cMunFG = FiscalDocument.TranspCodCidade
                         },
                         veicTransp = String.IsNullOrEmpty(FiscalDocument.TranspVeiculoPlaca) ? null : new NfeClasses.Informacoes.Transporte.veicTransp
                         {
@@ -286,7 +286,7 @@ namespace WelvaRa
                         {
                             new NfeClasses.Informacoes.Transporte.vol
                             {
-                                qVol =  FiscalDocument.Quantidade <= 0 ? null :  (int?)(int)FiscalDocument.Quantidade,
+                                qVol =  FiscalDocument.Quantidade <= 0 ? null :  (int?)FiscalDocument.Quantidade,
                                 esp = !string.IsNullOrEmpty(FiscalDocument.Especie) ? Utils.CortaTexto(FiscalDocument.Especie, 60) : null,
                                 marca = !string.IsNullOrEmpty(FiscalDocument.Marca) ? Utils.CortaTexto(FiscalDocument.Marca, 60) : null,
                                 nVol = !string.IsNullOrEmpty(FiscalDocument.Numeracao) ? FiscalDocument.Numeracao : null,

@@ -139,9 +139,7 @@ namespace WelvaRa
 
         private void ProcessarInutilizacao(RetornoNfeInutilizacao retorno, string justificativa)
         {
-            var objNFE = new BLLNFe();
-
-            objNFE.IncluirInutilizacao(new NFeInutilizacao
+            new BLLNFe().IncluirInutilizacao(new NFeInutilizacao
             {
                 idEmitente = EmitentePadrao.idEmitente,
                 Ano = retorno.Retorno.infInut.ano.Value,

@@ -141,21 +141,21 @@ namespace WelvaRa
             {
                 refDoc.refNF = new NFe.Classes.Informacoes.Identificacao.refNF
                 {
-                    cUF = (DFe.Classes.Entidades.Estado)(int)itemRef.CodUF,
+                    cUF = (DFe.Classes.Entidades.Estado)itemRef.CodUF,
                     AAMM = itemRef.AnoMes.ToString(),
-                    serie = (int)itemRef.Serie,
+                    serie = itemRef.Serie,
                     nNF = itemRef.NumNF,
                     CNPJ = itemRef.CPFCNPJ,
-                    mod = (NFe.Classes.Informacoes.Identificacao.Tipos.refMod)(int)itemRef.Modelo,
+                    mod = (NFe.Classes.Informacoes.Identificacao.Tipos.refMod)itemRef.Modelo,
                 };
             }
             else if (itemRef.TipoDoc == TipoDFiscalRefNF.REFECF)
             {
                 refDoc.refNFP = new NFe.Classes.Informacoes.Identificacao.refNFP
                 {
-                    cUF = (DFe.Classes.Entidades.Estado)(int)itemRef.CodUF,
+                    cUF = (DFe.Classes.Entidades.Estado)itemRef.CodUF,
                     AAMM = itemRef.AnoMes.ToString(),
-                    serie = (int)itemRef.Serie,
+                    serie = itemRef.Serie,
                     nNF = itemRef.NumNF,
                     CNPJ = Verificar.isCNPJ(itemRef.CPFCNPJ, false) ? itemRef.CPFCNPJ : null,
                     CPF = Verificar.isCPF(itemRef.CPFCNPJ, false) ? itemRef.CPFCNPJ : null,

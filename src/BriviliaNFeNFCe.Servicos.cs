@@ -57,10 +57,9 @@ namespace WelvaRa
             // carrega NF (e itens) e Atendimento
             FiscalDocument = ObjDF.Exibir(FiscalDocument.idDFiscal, true);
             // insere os detalhes de pagamento na NF
-            var detalhesPagto = (FiscalDocument.IdAtendDocFiscal?.Any() ?? false) && (FiscalDocument.TemAtendimentoFaturado || FiscalDocument.EhNFCe) ?
+            FiscalDocument.DetalhesPagto = (FiscalDocument.IdAtendDocFiscal?.Any() ?? false) && (FiscalDocument.TemAtendimentoFaturado || FiscalDocument.EhNFCe) ?
                 ObjAT.RelatAtendDetalhesPagtos(FiscalDocument.IdAtendDocFiscal?.FirstOrDefault() ?? 0) :
                 ObjDF.ListarDetalhePagto(FiscalDocument.idDFiscal, false);
-            FiscalDocument.DetalhesPagto = detalhesPagto;
 
             DFeEventHub.RaiseLogDFe(this, FiscalDocument.DataLog, $"Emitindo {FiscalDocument.ModeloExtenso}. Aguarde!");
 

@@ -85,7 +85,7 @@ namespace WelvaRa
             ConfiguracaoServico.Instancia.ValidarSchemas = true;
             ConfiguracaoServico.Instancia.RemoverAcentos = true;
             ConfiguracaoServico.Instancia.TimeOut = 20000;
-            ConfiguracaoServico.Instancia.cUF = (Estado)(int)EmitentePadrao.codEstado;
+            ConfiguracaoServico.Instancia.cUF = (Estado)EmitentePadrao.codEstado;
             if (FiscalDocument?.EhNFCe == true)
                 ConfiguracaoServico.Instancia.tpAmb = Config.nfceConfig.tpAmb == 1 ? TipoAmbiente.Producao : TipoAmbiente.Homologacao;
             else
@@ -211,7 +211,7 @@ namespace WelvaRa
                     new origComb
                     {
                         indImport = 1,
-                        cUFOrig = (Estado)(int)produto.cUFOrig.Value,
+                        cUFOrig = (Estado)produto.cUFOrig.Value,
                         pOrig = 100
                     }
                 ]

@@ -46,7 +46,7 @@ namespace WelvaRa
         public StatusNotasFiscais StatusWrapper
         {
             get => Status.GetEnumByShortName<StatusNotasFiscais>();
-            set => Status = ((System.Enum)value).GetDisplayShortName();
+            set => Status = value.GetDisplayShortName();
         }
 
 
